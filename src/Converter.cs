@@ -176,7 +176,9 @@ namespace GeneralConverter
                 // The active frame must be selected before it is wrapped as an XImage, otherwise
                 // every page would show the same frame.
                 myImage.SelectActiveFrame(FrameDimension.Page, index);
-                XImage image = XImage.FromGdiPlusImage(myImage);
+                MemoryStream png = new MemoryStream();
+                myImage.Save(png, ImageFormat.Png);
+                XImage image = XImage.FromStream(png);
                 PdfPage page = doc.AddPage();
                 XGraphics gfx = XGraphics.FromPdfPage(page);
                 page.Width = myImage.Width;
@@ -309,7 +311,9 @@ namespace GeneralConverter
 
                 Bitmap image = renderer.Render(d);
 
-                XImage ximage = XImage.FromGdiPlusImage(image);
+                MemoryStream png = new MemoryStream();
+                image.Save(png, ImageFormat.Png);
+                XImage ximage = XImage.FromStream(png);
                 PdfSharp.Pdf.PdfDocument doc = new PdfSharp.Pdf.PdfDocument();
                 PdfPage page = doc.AddPage();
                 XGraphics gfx = XGraphics.FromPdfPage(page);

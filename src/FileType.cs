@@ -4,6 +4,11 @@ using System.Linq;
 
 namespace GeneralConverter
 {
+    public enum Type
+    {
+        PDF, DOC, XLS, XPS, JPG, SVG, TXT, XML, PNG, GIF, TIFF, CCITT, BMP, EMF, EXIF, ICON, WMF, EPUB, PS, HTML, UNKNOWN
+    }
+
     public class Range
     {
         public int from;
