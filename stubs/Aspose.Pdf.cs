@@ -178,7 +178,8 @@ namespace Aspose.Pdf
     }
 
     /// <summary>
-    /// The book's XHTML files in spine order, rendered together by wkhtmltopdf.
+    /// The book's XHTML files in spine order, each rendered by wkhtmltopdf (Debian's takes one input
+    /// at a time), their pages joined.
     /// </summary>
     public class EpubLoadOptions : LoadOptions
     {
@@ -193,11 +194,18 @@ namespace Aspose.Pdf
                 XDocument package = XDocument.Load(opf);
                 var items = package.Descendants().Where(e => e.Name.LocalName == "item")
                     .ToDictionary(e => e.Attribute("id").Value, e => e.Attribute("href").Value);
-                var files = package.Descendants().Where(e => e.Name.LocalName == "itemref")
-                    .Select(e => Tools.Quote(Path.Combine(Path.GetDirectoryName(opf), Uri.UnescapeDataString(items[e.Attribute("idref").Value]))));
-                string output = tmp.File("book.pdf");
-                Tools.Run("wkhtmltopdf", "-q --enable-local-file-access " + string.Join(" ", files) + " " + Tools.Quote(output));
-                return File.ReadAllBytes(output);
+                PdfDocument pdf = new PdfDocument();
+                foreach (XElement itemref in package.Descendants().Where(e => e.Name.LocalName == "itemref"))
+                {
+                    string part = tmp.File(pdf.PageCount + ".pdf");
+                    string xhtml = Path.Combine(Path.GetDirectoryName(opf), Uri.UnescapeDataString(items[itemref.Attribute("idref").Value]));
+                    Tools.Run("wkhtmltopdf", "-q --enable-local-file-access " + Tools.Quote(xhtml) + " " + Tools.Quote(part));
+                    foreach (PdfPage page in PdfReader.Open(part, PdfDocumentOpenMode.Import).Pages)
+                        pdf.AddPage(page);
+                }
+                MemoryStream output = new MemoryStream();
+                pdf.Save(output);
+                return output.ToArray();
             }
         }
     }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using GeneralConverter;
 using Xunit;
@@ -70,12 +71,37 @@ namespace ConvertEngine.Tests
         }
 
         [Fact]
-        public void Pdf2EpubReadsBackThroughEpub2Pdf()
+        public void Pdf2EpubFlowsTheTextIntoABook()
         {
             Converter.Pdf2Epub(pdf, dir);
-            string outdir = Helpers.NewFolder();
-            Converter.Epub2Pdf(dir + "book.epub", outdir);
-            AssertBothPages(Helpers.PdfText(outdir + "book.pdf"));
+            using (ZipArchive epub = new ZipArchive(File.OpenRead(dir + "book.epub")))
+            {
+                Assert.Equal("application/epub+zip", new StreamReader(epub.GetEntry("mimetype").Open()).ReadToEnd());
+                AssertBothPages(string.Concat(epub.Entries.Where(e => e.Name.EndsWith(".xhtml")).Select(e => new StreamReader(e.Open()).ReadToEnd())));
+            }
+        }
+
+        /// <summary>
+        /// A book of two chapters, the spine's order not the manifest's, one name percent-encoded.
+        /// </summary>
+        [Fact]
+        public void Epub2PdfRendersTheSpineInOrder()
+        {
+            var files = new Dictionary<string, string>
+            {
+                ["mimetype"] = "application/epub+zip",
+                ["META-INF/container.xml"] = "<container xmlns='urn:oasis:names:tc:opendocument:xmlns:container'><rootfiles><rootfile full-path='OEBPS/book.opf'/></rootfiles></container>",
+                ["OEBPS/book.opf"] = "<package xmlns='http://www.idpf.org/2007/opf'><manifest><item id='b' href='text/chapter%202.xhtml'/><item id='a' href='text/one.xhtml'/></manifest>"
+                    + "<spine><itemref idref='a'/><itemref idref='b'/></spine></package>",
+                ["OEBPS/text/one.xhtml"] = "<html xmlns='http://www.w3.org/1999/xhtml'><body><p>Chapter one</p></body></html>",
+                ["OEBPS/text/chapter 2.xhtml"] = "<html xmlns='http://www.w3.org/1999/xhtml'><body><p>Chapter two</p></body></html>"
+            };
+            using (ZipArchive epub = new ZipArchive(File.Create(dir + "story.epub"), ZipArchiveMode.Create))
+                foreach (var file in files)
+                    using (StreamWriter w = new StreamWriter(epub.CreateEntry(file.Key).Open()))
+                        w.Write(file.Value);
+            Converter.Epub2Pdf(dir + "story.epub", dir);
+            Assert.Equal(new[] { "Chapter one", "Chapter two", "" }, Helpers.PdfPages(dir + "story.pdf"));
         }
 
         [Fact]
