@@ -18,12 +18,7 @@ namespace Aspose.Pdf.Facades
 
         public void ExtractText()
         {
-            using (TempDir tmp = new TempDir())
-            {
-                string txt = tmp.File("text.txt");
-                Tools.Run("pdftotext", "-enc UTF-8 " + Tools.Quote(fn) + " " + Tools.Quote(txt));
-                text = File.ReadAllText(txt, Encoding.UTF8);
-            }
+            text = Tools.PdfText(fn);
         }
 
         /// <summary>

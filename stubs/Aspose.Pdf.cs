@@ -278,9 +278,7 @@ namespace Aspose.Pdf
     {
         internal override void Convert(string pdf, int pages, string file)
         {
-            string txt = Path.ChangeExtension(pdf, ".txt");
-            Tools.Run("pdftotext", "-enc UTF-8 " + Tools.Quote(pdf) + " " + Tools.Quote(txt));
-            var rows = File.ReadAllLines(txt).Select(l => "\"" + l.Trim('\f').Replace("\"", "\"\"") + "\"");
+            var rows = Tools.PdfText(pdf).Split('\n').Select(l => "\"" + l.Trim('\f').Replace("\"", "\"\"") + "\"");
             string csv = Path.ChangeExtension(pdf, ".csv");
             File.WriteAllLines(csv, rows);
             File.WriteAllBytes(file, Tools.Office(csv, "xls:MS Excel 97", "CSV:44,34,76"));

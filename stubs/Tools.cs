@@ -51,6 +51,19 @@ namespace Aspose.Pdf
             }
         }
 
+        /// <summary>
+        /// The PDF's text layer, as Debian's pdftotext reads it.
+        /// </summary>
+        public static string PdfText(string pdf)
+        {
+            using (TempDir tmp = new TempDir())
+            {
+                string txt = tmp.File("text.txt");
+                Run("pdftotext", "-enc UTF-8 " + Quote(pdf) + " " + Quote(txt));
+                return System.IO.File.ReadAllText(txt, System.Text.Encoding.UTF8);
+            }
+        }
+
         public static string Quote(string arg)
         {
             return "\"" + arg + "\"";
