@@ -185,6 +185,7 @@ namespace GeneralConverter
                 page.Height = myImage.Height;
                 gfx.DrawImage(image, 0, 0, page.Width, page.Height);
             }
+            myImage.Dispose();
             doc.Save(AvailableFileName(path + Path.GetFileNameWithoutExtension(fn), FileType.PDFEXT[0]));
         }
         public static void Ccitt2Pdf(string fn, string path)
@@ -655,6 +656,10 @@ namespace GeneralConverter
             long currentMemSize;
 
             string memoryProcessName = GetNameToUseForMemory(proc);
+            // No instance yet for a process that has just started: it counts as 0 until one is
+            // found.
+            if (memoryProcessName == string.Empty)
+                return 0;
             using (PerformanceCounter privateMemSize =
                 new PerformanceCounter("Process", "Working Set - Private", memoryProcessName))
             {
@@ -667,7 +672,7 @@ namespace GeneralConverter
         /// <summary>
         /// Performance counter instances are named by process name, with a "#n" suffix when several
         /// share a name. The instance is found by matching its "ID Process" value against the PID.
-        /// The result is cached per PID, including an empty string when no instance matched.
+        /// A found name is cached per PID; an empty string, when no instance matched, is not.
         /// </summary>
         private static string GetNameToUseForMemory(Process proc)
         {
@@ -694,7 +699,7 @@ namespace GeneralConverter
 
             // Checked again before adding so a second lookup for the same PID cannot make Add
             // throw on a duplicate key.
-            if (!processId2MemoryProcessName.ContainsKey(proc.Id))
+            if (result != string.Empty && !processId2MemoryProcessName.ContainsKey(proc.Id))
                 processId2MemoryProcessName.Add(proc.Id, result);
             return result;
         }
@@ -719,6 +724,10 @@ namespace GeneralConverter
                 // early.
                 proc.StartInfo.Arguments = "\"" + url.ToString().Replace("\"", "%22") + "\" \"" + output + "\"";
                 proc.Start();
+                // Both pipes are drained as the tool writes, so its progress and warnings cannot
+                // fill them and block it.
+                proc.BeginOutputReadLine();
+                proc.BeginErrorReadLine();
                 // This baseline is taken right after Start. The first check therefore compares
                 // against memory use at launch.
                 long sizeStore = CurrentMemoryUsage(proc);

@@ -212,13 +212,15 @@ namespace ConvertEngine.Tests
 
         /// <summary>
         /// OneHtml2Pdf runs apppath\wkhtmltopdf\wkhtmltopdf.exe: here a link to Debian's wkhtmltopdf.
+        /// Each of the page's images that wkhtmltopdf may not load adds a warning, more than a pipe
+        /// holds in all.
         /// </summary>
         [Fact]
         public void OneHtml2PdfRunsWkhtmltopdf()
         {
             Directory.CreateDirectory(dir + "app/wkhtmltopdf");
             Helpers.Run("ln", "-s /usr/bin/wkhtmltopdf " + dir + "app/wkhtmltopdf/wkhtmltopdf.exe");
-            File.WriteAllText(dir + "page.html", "<html><body><p>Hello from HTML</p></body></html>");
+            File.WriteAllText(dir + "page.html", "<html><body><p>Hello from HTML</p>" + string.Concat(Enumerable.Range(0, 1000).Select(i => "<img src=\"" + i + ".png\">")) + "</body></html>");
             Assert.True(Converter.OneHtml2Pdf(new Uri(dir + "page.html"), dir + "page.pdf", dir + "app"));
             Assert.Contains("Hello from HTML", Helpers.PdfText(dir + "page.pdf"));
         }
