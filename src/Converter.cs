@@ -539,12 +539,12 @@ namespace GeneralConverter
             Aspose.Pdf.Facades.PdfExtractor pe = new Aspose.Pdf.Facades.PdfExtractor();
             pe.BindPdf(fn);
             pe.ExtractText();
-            System.IO.MemoryStream fs = new MemoryStream();
-            pe.GetText(fs);
+            System.IO.MemoryStream ms = new MemoryStream();
+            pe.GetText(ms);
             string text = "";
             // PdfExtractor writes the text as UTF-16, so it must be decoded with Unicode. The
             // stream has to be rewound first because writing left its position at the end.
-            using (StreamReader sr = new StreamReader(fs, UnicodeEncoding.Unicode))
+            using (StreamReader sr = new StreamReader(ms, UnicodeEncoding.Unicode))
             {
                 sr.BaseStream.Seek(0, SeekOrigin.Begin);
                 text = sr.ReadToEnd();
