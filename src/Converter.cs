@@ -349,8 +349,7 @@ namespace GeneralConverter
             so.CompressOutputToZipArchive = false;
             Document doc = new Document(fn);
             path = path + Path.GetFileNameWithoutExtension(fn);
-            bool exists = System.IO.Directory.Exists(path);
-            if (!exists)
+            if (!System.IO.Directory.Exists(path))
                 System.IO.Directory.CreateDirectory(path);
             doc.Save(path + "\\" + "page.svg", so);
         }
@@ -381,8 +380,7 @@ namespace GeneralConverter
         {
             Document doc = new Document(fn);
             path = path + Path.GetFileNameWithoutExtension(fn);
-            bool exists = System.IO.Directory.Exists(path);
-            if (!exists)
+            if (!System.IO.Directory.Exists(path))
                 System.IO.Directory.CreateDirectory(path);
             int len = doc.Pages.Count.ToString().Length;
             string namefmt = new string('0', len);
@@ -455,8 +453,7 @@ namespace GeneralConverter
         {
             Document doc = new Document(fn);
             path = path + Path.GetFileNameWithoutExtension(fn);
-            bool exists = System.IO.Directory.Exists(path);
-            if (!exists)
+            if (!System.IO.Directory.Exists(path))
                 System.IO.Directory.CreateDirectory(path);
             int len = doc.Pages.Count.ToString().Length;
             string namefmt = new string('0', len);
