@@ -211,7 +211,7 @@ namespace GeneralConverter
             {
                 ExifTagCollection etc = new ExifTagCollection(fn);
                 iTextSharp.text.Document doc = new iTextSharp.text.Document(iTextSharp.text.PageSize.A4, 10, 10, 50, 10);
-                iTextSharp.text.pdf.PdfWriter writer = iTextSharp.text.pdf.PdfWriter.GetInstance(doc, fs);
+                iTextSharp.text.pdf.PdfWriter.GetInstance(doc, fs);
                 doc.Open();
                 iTextSharp.text.Paragraph p = new iTextSharp.text.Paragraph();
                 PdfPTable table = new PdfPTable(4);
